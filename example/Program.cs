@@ -55,7 +55,7 @@ namespace ZenriLin.Example
 
             string message = "";
             Result result = ClickCreate3DView(uiDoc, ref message);
-            Console.WriteLine("Result: " + result + " " + message);
+            Console.WriteLine(("Result: " + result + " " + message).TrimEnd());
 
             View3D view = uiDoc.ActiveView as View3D;
             if (view != null)
