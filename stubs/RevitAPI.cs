@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
 
 namespace Autodesk.Revit.Attributes
 {

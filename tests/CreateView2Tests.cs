@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ZenriLin.Example;
