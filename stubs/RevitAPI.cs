@@ -196,6 +196,9 @@ namespace Autodesk.Revit.DB
             Z = z;
         }
 
+        public static XYZ BasisY { get; } = new XYZ(0, 1, 0);
+        public static XYZ BasisZ { get; } = new XYZ(0, 0, 1);
+
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
@@ -203,6 +206,11 @@ namespace Autodesk.Revit.DB
         public XYZ CrossProduct(XYZ other)
         {
             return new XYZ(Y * other.Z - Z * other.Y, Z * other.X - X * other.Z, X * other.Y - Y * other.X);
+        }
+
+        public bool IsZeroLength()
+        {
+            return X == 0 && Y == 0 && Z == 0;
         }
 
         public XYZ Normalize()

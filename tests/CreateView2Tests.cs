@@ -32,7 +32,7 @@ namespace ZenriLin.Tests
             Assert.Equal("01_Lobby", view.Name);
             AssertXYZ(10, 5, 3, view.Orientation.EyePosition);
             AssertXYZ(1, 0, 0, view.Orientation.ForwardDirection);
-            AssertXYZ(0, -3 / Math.Sqrt(34), 5 / Math.Sqrt(34), view.Orientation.UpDirection);
+            AssertXYZ(0, 0, 1, view.Orientation.UpDirection);
             AssertXYZ(0.1, 0.05625, 0, view.CropBox.Max);
             AssertXYZ(-0.1, -0.05625, 0, view.CropBox.Min);
             Assert.Equal(0, view.LookupParameter("Far Clip Active").AsDouble());
@@ -46,6 +46,8 @@ namespace ZenriLin.Tests
         [InlineData("01", "", "01")]
         [InlineData("", "Lobby", "Lobby")]
         [InlineData("", "", null)]
+        [InlineData(null, "Lobby", "Lobby")]
+        [InlineData(null, null, null)]
         public void NamesTheViewFromNumberAndCameraData(string numberData, string cameraData, string expected)
         {
             UIDocument uiDoc = BuildLobbyCamera(numberData, cameraData);
@@ -55,6 +57,19 @@ namespace ZenriLin.Tests
             Program.ClickCreate3DView(uiDoc, ref message);
 
             Assert.Equal(expected ?? "Ixdalin Camera_" + camera.Id.Value, uiDoc.ActiveView.Name);
+        }
+
+        [Theory]
+        [InlineData(1, 0, -1, 1 / 1.4142135623730951, 0, 1 / 1.4142135623730951)]
+        [InlineData(0, 0, -1, 0, 1, 0)]
+        public void KeepsTheViewUprightWhereverTheCameraLooks(double lensX, double lensY, double lensZ, double upX, double upY, double upZ)
+        {
+            UIDocument uiDoc = Program.BuildModel("01", "Lobby", new XYZ(10, 5, 3), new XYZ(lensX, lensY, lensZ), 90, 1920, 1080);
+            string message = "";
+
+            Assert.Equal(Result.Succeeded, Program.ClickCreate3DView(uiDoc, ref message));
+
+            AssertXYZ(upX, upY, upZ, ((View3D)uiDoc.ActiveView).Orientation.UpDirection);
         }
 
         [Fact]

@@ -35,17 +35,17 @@ namespace ZenriLin
 
             string variableName; 
 
-            if (numberData != "" && cameraData != "")
+            if (!string.IsNullOrEmpty(numberData) && !string.IsNullOrEmpty(cameraData))
             {
                 DeleteElement(doc, numberData + "_" + cameraData);
                 variableName = numberData + "_" + cameraData;
             }
-            else if (numberData != "")
+            else if (!string.IsNullOrEmpty(numberData))
             {
                 DeleteElement(doc, numberData);
                 variableName = numberData;
             }
-            else if (cameraData != "")
+            else if (!string.IsNullOrEmpty(cameraData))
             {
                 DeleteElement(doc, cameraData);
                 variableName = cameraData;
@@ -131,8 +131,8 @@ namespace ZenriLin
                                                 // calculate the vectors
                                                 XYZ eyePosition = new XYZ(cameraPosition.X, cameraPosition.Y, cameraPosition.Z);
                                                 XYZ forwardDirection = cameraDirection;
-                                                XYZ crossProduct = forwardDirection.CrossProduct(eyePosition);
-                                                XYZ upDirection = crossProduct.Normalize();
+                                                XYZ crossProduct = forwardDirection.CrossProduct(XYZ.BasisZ).CrossProduct(forwardDirection);
+                                                XYZ upDirection = crossProduct.IsZeroLength() ? XYZ.BasisY : crossProduct.Normalize();
 
                                                 view3D = CreateIxdalin3DView(doc, viewFamilyType, ids2better, horizontalResolution, verticalResolution, horizontalFOV, eyePosition, forwardDirection, upDirection);
 
