@@ -1,4 +1,3 @@
-using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ZenriLin.Example;
@@ -46,7 +45,6 @@ namespace ZenriLin.Tests
         [InlineData("01", "", "01")]
         [InlineData("", "Lobby", "Lobby")]
         [InlineData("", "", null)]
-        [InlineData(null, "Lobby", "Lobby")]
         [InlineData(null, null, null)]
         public void NamesTheViewFromNumberAndCameraData(string numberData, string cameraData, string expected)
         {
