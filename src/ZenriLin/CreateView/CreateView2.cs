@@ -26,12 +26,12 @@ namespace ZenriLin
                         .Cast<ViewFamilyType>()
                         .First(x => x.ViewFamily == ViewFamily.ThreeDimensional);
             ElementId elementId = reference.ElementId;
-            Element element2 = doc.GetElement(elementId);
-            double width_resolution = element2.LookupParameter("Width_Resolution").AsDouble();
-            double high_resolution = element2.LookupParameter("High_Resolution").AsDouble();
+            Element camera = doc.GetElement(elementId);
+            double width_resolution = camera.LookupParameter("Width_Resolution").AsDouble();
+            double high_resolution = camera.LookupParameter("High_Resolution").AsDouble();
 
-            string cameraData = element2.LookupParameter("Camera Data").AsString();
-            string numberData = element2.LookupParameter("Number Data").AsString();
+            string cameraData = camera.LookupParameter("Camera Data").AsString();
+            string numberData = camera.LookupParameter("Number Data").AsString();
 
             string variableName; 
 
@@ -52,8 +52,8 @@ namespace ZenriLin
             }
             else
             {
-                DeleteElement(doc, element2.Name + "_" + elementId);
-                variableName = element2.Name + "_" + elementId;
+                DeleteElement(doc, camera.Name + "_" + elementId);
+                variableName = camera.Name + "_" + elementId;
             }
 
             FamilyInstance fi = doc.GetElement(elementId) as FamilyInstance;
@@ -126,7 +126,7 @@ namespace ZenriLin
                                                 // get the FOV based on the parameter
                                                 double horizontalResolution = width_resolution;
                                                 double verticalResolution = high_resolution;
-                                                double horizontalFOV = element2.LookupParameter("FOV Actual Horizontal Angle").AsDouble();
+                                                double horizontalFOV = camera.LookupParameter("FOV Actual Horizontal Angle").AsDouble();
 
                                                 // calculate the vectors
                                                 XYZ eyePosition = new XYZ(cameraPosition.X, cameraPosition.Y, cameraPosition.Z);
