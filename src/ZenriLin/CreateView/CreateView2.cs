@@ -33,27 +33,27 @@ namespace ZenriLin
             string cameraData = camera.LookupParameter("Camera Data").AsString();
             string numberData = camera.LookupParameter("Number Data").AsString();
 
-            string variableName; 
+            string viewName;
 
             if (!string.IsNullOrEmpty(numberData) && !string.IsNullOrEmpty(cameraData))
             {
                 DeleteElement(doc, numberData + "_" + cameraData);
-                variableName = numberData + "_" + cameraData;
+                viewName = numberData + "_" + cameraData;
             }
             else if (!string.IsNullOrEmpty(numberData))
             {
                 DeleteElement(doc, numberData);
-                variableName = numberData;
+                viewName = numberData;
             }
             else if (!string.IsNullOrEmpty(cameraData))
             {
                 DeleteElement(doc, cameraData);
-                variableName = cameraData;
+                viewName = cameraData;
             }
             else
             {
                 DeleteElement(doc, camera.Name + "_" + elementId);
-                variableName = camera.Name + "_" + elementId;
+                viewName = camera.Name + "_" + elementId;
             }
 
             FamilyInstance fi = doc.GetElement(elementId) as FamilyInstance;
@@ -136,7 +136,7 @@ namespace ZenriLin
 
                                                 view3D = CreateIxdalin3DView(doc, viewFamilyType, ids2better, horizontalResolution, verticalResolution, horizontalFOV, eyePosition, forwardDirection, upDirection);
 
-                                                view3D.Name = variableName;
+                                                view3D.Name = viewName;
                                                 t.Commit();
                                                 uiDoc.ActiveView = view3D;
                                             }
