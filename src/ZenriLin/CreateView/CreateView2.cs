@@ -69,7 +69,6 @@ namespace ZenriLin
                         if (el is FamilyInstance)
                         {
                             FamilyInstance subfam = doc.GetElement(id) as FamilyInstance;
-                            ElementId ids2better = subfam.Id;
                             ICollection<ElementId> ids2 = subfam.GetSubComponentIds();
 
                             foreach (ElementId id2 in ids2)
@@ -84,8 +83,7 @@ namespace ZenriLin
                                     if (subfam3 != null)
                                     {
                                         LocationPoint locationPoint = subfam3.Location as LocationPoint;
-                                        ElementId id3better = subfam3.Id;
-                                        Element el3 = doc.GetElement(id3better);
+                                        Element el3 = doc.GetElement(subfam3.Id);
 
                                         if (locationPoint != null)
                                         {
@@ -134,7 +132,7 @@ namespace ZenriLin
                                                 XYZ crossProduct = forwardDirection.CrossProduct(XYZ.BasisZ).CrossProduct(forwardDirection);
                                                 XYZ upDirection = crossProduct.IsZeroLength() ? XYZ.BasisY : crossProduct.Normalize();
 
-                                                view3D = CreateIxdalin3DView(doc, viewFamilyType, ids2better, horizontalResolution, verticalResolution, horizontalFOV, eyePosition, forwardDirection, upDirection);
+                                                view3D = CreateIxdalin3DView(doc, viewFamilyType, subfam.Id, horizontalResolution, verticalResolution, horizontalFOV, eyePosition, forwardDirection, upDirection);
 
                                                 view3D.Name = viewName;
                                                 t.Commit();
